@@ -26,7 +26,6 @@ namespace SmallProgram
 	using ICSharpCode.AvalonEdit.CodeCompletion;
 	using ICSharpCode.AvalonEdit.Editing;
 	using ICSharpCode.AvalonEdit.Folding;
-	using ICSharpCode.AvalonEdit.Highlighting;
 	using ICSharpCode.AvalonEdit.Indentation.CSharp;
 	using ICSharpCode.AvalonEdit.Rendering;
 	using ICSharpCode.SharpDevelop.Dom;
@@ -382,7 +381,7 @@ namespace SmallProgram
 				// The scan walks back from the caret while characters are letters or digits. Each
 				// one is prepended, so the word reads in document order.
 				int index = this.textEditor.SelectionStart;
-				while ((--index) > 0 && char.IsLetterOrDigit(this.textEditor.Document.Text[index]))
+				while ((--index) >= 0 && char.IsLetterOrDigit(this.textEditor.Document.Text[index]))
 				{
 					editingWord = this.textEditor.Document.Text[index] + editingWord;
 				}

@@ -1,0 +1,10 @@
+using BriteLio.SmallProgram.Library;
+
+static class Program
+{
+	public static void Main()
+	{
+		TextWindow.WriteLine("Hello World!");
+		TextWindow.Read();
+	}
+}
