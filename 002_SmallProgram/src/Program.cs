@@ -120,7 +120,7 @@ namespace SmallProgram
 			}
 		}
 
-		protected override void OnMouseWheel(MouseWheelEventArgs e)
+		protected override void OnPreviewMouseWheel(MouseWheelEventArgs e)
 		{
 			if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
 			{
@@ -135,7 +135,7 @@ namespace SmallProgram
 
 			// The base call runs even when Ctrl is held, so the editor may also scroll while the
 			// font size changes.
-			base.OnMouseWheel(e); // call base
+			base.OnPreviewMouseWheel(e); // call base
 		}
 
 		void textEditor_TextChanged(object sender, EventArgs e)
@@ -413,14 +413,14 @@ namespace SmallProgram
 				}
 
 				// Positions beyond the line count only scroll; the caret is left in place.
-				if (line < this.textEditor.LineCount)
+				if (line <= this.textEditor.LineCount)
 				{
 					VisualLine visualLine = this.textEditor.TextArea.TextView.GetVisualLine(line);
 					if (visualLine != null)
 					{
-						// The offset is the visual line's start plus the column. A selection
-						// length of 0 places the caret without selecting text.
-						int selectionIndex = visualLine.StartOffset + column;
+						// The offset is the visual line's start plus the column, which counts
+						// from 1. A selection length of 0 places the caret without selecting text.
+						int selectionIndex = visualLine.StartOffset + column - 1;
 						this.textEditor.Select(selectionIndex, 0);
 					}
 				}
