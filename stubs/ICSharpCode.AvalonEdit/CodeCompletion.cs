@@ -128,10 +128,6 @@ namespace ICSharpCode.AvalonEdit.CodeCompletion
 	{
 		public InsightWindow(TextArea textArea)
 		{
-			this.Owner = Window.GetWindow(textArea.Editor);
-			this.WindowStyle = WindowStyle.None;
-			this.SizeToContent = SizeToContent.WidthAndHeight;
-			this.ShowActivated = false;
 		}
 	}
 }
