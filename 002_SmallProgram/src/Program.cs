@@ -497,7 +497,7 @@ namespace SmallProgram
 						return false;
 				}
 
-				// Exceptions while saving are logged and reported as false, so the close or
+				// Exceptions while saving are shown, logged and reported as false, so the close or
 				// replace step that called this is abandoned.
 				this.textEditor.Save(this.currentFileName);
 
@@ -507,6 +507,7 @@ namespace SmallProgram
 			catch (Exception ex)
 			{
 				System.Diagnostics.Debug.WriteLine(ex);
+				System.Windows.MessageBox.Show(ex.Message, "Small Program", MessageBoxButton.OK, MessageBoxImage.Error);
 				return false;
 			}
 
@@ -566,10 +567,17 @@ namespace SmallProgram
 			else
 				return;
 
-			this.textEditor.Save(this.currentFileName);
+			try
+			{
+				this.textEditor.Save(this.currentFileName);
 
-			this.documentModified = false;
-			this.UpdateDocumentTitle();
+				this.documentModified = false;
+				this.UpdateDocumentTitle();
+			}
+			catch (Exception ex)
+			{
+				System.Windows.MessageBox.Show(ex.Message, "Small Program", MessageBoxButton.OK, MessageBoxImage.Error);
+			}
 		}
 		#endregion
 
@@ -721,8 +729,7 @@ namespace SmallProgram
 				errors.Add(string.Format("{0},{1}: {2}", error.Line + 1, error.Column + 1, error.Description));
 			}
 
-			// Any compile error stops the import silently; the collected messages are not
-			// displayed.
+			// Any compile error stops the import, and the collected messages are shown.
 			if (errors.Count == 0)
 			{
 				try
@@ -758,6 +765,15 @@ namespace SmallProgram
 				{
 					MessageBox.Show(ex.Message);
 				}
+			}
+			else
+			{
+				SmallProgram.Controls.MessageBox.Show(
+						"Failed to import program from the web.",
+						"Small Program",
+						string.Join("\n", errors),
+						Controls.NotificationButtons.Cancel,
+						Controls.NotificationIcon.Error);
 			}
 		}
 
@@ -887,9 +903,9 @@ namespace SmallProgram
 				compilerParameters.CompilerOptions = "/target:winexe";
 				
 				CompilerResults compilerResults = compiler.CompileAssemblyFromSource(compilerParameters, code);
-				// Warnings also appear in Errors, so any warning prevents the run and is listed
-				// like an error.
-				if (compilerResults.Errors.Count == 0)
+				// Warnings also appear in Errors. Only real errors prevent the run; they are then
+				// listed together with any warnings.
+				if (!compilerResults.Errors.HasErrors)
 				{
 					this.RunProgram(outputFileName);
 				}
@@ -912,9 +928,11 @@ namespace SmallProgram
 		{
 			// Kill is attempted only while the process is still running. Otherwise the Exited
 			// handler resets the overlay.
-			if (this.currentProgramProcess != null && !this.currentProgramProcess.HasExited)
+			// The Exited handler clears the field from another thread, so it is read once.
+			Process process = this.currentProgramProcess;
+			if (process != null && !process.HasExited)
 			{
-				this.currentProgramProcess.Kill();
+				process.Kill();
 				this.currentProgramProcess = null;
 				this.programRunningOverlay.Visibility = Visibility.Hidden;
 			}
@@ -963,11 +981,13 @@ namespace SmallProgram
 			this.currentProgramProcess = Process.Start(outputFileName);
 			this.currentProgramProcess.EnableRaisingEvents = true;
 			// Exited is raised off the UI thread, so all UI work is sent through the dispatcher.
-			this.currentProgramProcess.Exited += delegate
+			this.currentProgramProcess.Exited += delegate(object sender, EventArgs e)
 			{
 				this.currentProgramProcess = null;
 				this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<object>((args) =>
 				{
+					// Disposed on the UI thread, so the end button never reads a released process.
+					((Process)sender).Dispose();
 					this.programRunningOverlay.Visibility = Visibility.Hidden;
 
 					// delete the temp file
@@ -1155,9 +1175,11 @@ namespace SmallProgram
 						System.Threading.Thread.Sleep(500); // make sure lib .dll is load
 
 						// The project opens with whatever program the shell associates with
-						// .csproj. WaitForInputIdle blocks until that program is ready.
+						// .csproj. WaitForInputIdle blocks until that program is ready; a shell that
+						// hands the file to an already running program starts no process.
 						var process = Process.Start(projectFilePath);
-						process.WaitForInputIdle();
+						if (process != null)
+							process.WaitForInputIdle();
 					}
 				}
 			}
