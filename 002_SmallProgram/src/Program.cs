@@ -85,7 +85,7 @@ namespace SmallProgram
 			this.textEditor.TextChanged += textEditor_TextChanged;
 
 			this.errorListControl.SetCaret = SetCaret;
-			this.KeyDown += this.UserControlMain_KeyDown;
+			this.KeyDown += this.MainWindow_KeyDown;
 
 			// Create our indentation strategy
 			this.textEditor.TextArea.IndentationStrategy = new CSharpIndentationStrategy(this.textEditor.Options);
@@ -152,7 +152,7 @@ namespace SmallProgram
 			// We still want to insert the character that was typed.
 		}
 
-		private void UserControlMain_KeyDown(object sender, KeyEventArgs e)
+		private void MainWindow_KeyDown(object sender, KeyEventArgs e)
 		{
 			System.Console.WriteLine(e.Key);
 
@@ -162,7 +162,7 @@ namespace SmallProgram
 			}
 			else if ((e.SystemKey == Key.Right) && ((Keyboard.Modifiers & ModifierKeys.Alt) == ModifierKeys.Alt))
 			{
-				this.ShowComplectionWindow();
+				this.ShowCompletionWindow();
 			}
 		}
 
@@ -308,7 +308,7 @@ namespace SmallProgram
 			Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate() { this.insightWindow.Show(); }));
 		}
 
-		private void ShowComplectionWindow()
+		private void ShowCompletionWindow()
 		{
 			// If an old completion window is open, close it.
 			this.CloseExistingCompletionWindow();
@@ -349,7 +349,7 @@ namespace SmallProgram
 		{
 			if (e.Text == ".")
 			{
-				this.ShowComplectionWindow();
+				this.ShowCompletionWindow();
 			}
 		}
 
@@ -1053,7 +1053,7 @@ namespace SmallProgram
 
 		private void LoadReferences()
 		{
-			this.PopulateClrSymbols();
+			this.PopulateLibraryFiles();
 			this.PopulateReferences();
 		}
 
@@ -1061,7 +1061,7 @@ namespace SmallProgram
 		{
 			this._referenceAssemblies = new List<Assembly>();
 			this._referenceAssemblies.Add(typeof(BriteLio.SmallProgram.Library.Primitive).Assembly);
-			// References returns _libraryFiles, which PopulateClrSymbols fills first. Any load
+			// References returns _libraryFiles, which PopulateLibraryFiles fills first. Any load
 			// failure here aborts construction.
 			foreach (string reference in this.References)
 			{
@@ -1081,7 +1081,7 @@ namespace SmallProgram
 			}
 		}
 
-		private void PopulateClrSymbols()
+		private void PopulateLibraryFiles()
 		{
 			// Every .dll in the "lib" folder beside the executable that loads is recorded. Files
 			// that fail to load are skipped.
