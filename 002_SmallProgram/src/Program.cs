@@ -734,8 +734,7 @@ namespace SmallProgram
 			{
 				try
 				{
-					BriteLio.SmallBasicCompiler.VisualBasicExporter exporter;
-					exporter = new BriteLio.SmallBasicCompiler.VisualBasicExporter(compiler);
+					BriteLio.SmallBasicCompiler.VisualBasicExporter exporter = new BriteLio.SmallBasicCompiler.VisualBasicExporter(compiler);
 					string result = exporter.GetProgramCode(compiler.Parser, "SmallProgram");
 
 					// The import is prepended so that library types resolve during the VB-to-C#
@@ -752,9 +751,8 @@ namespace SmallProgram
 					converter.DefaultImportsToAdd = new List<string>(new string[] { typeof(BriteLio.SmallProgram.Library.Primitive).Namespace });
 					// The converter resolves names against mscorlib, System, System.Core,
 					// Microsoft.VisualBasic and the library assembly added above.
-					string csharp0 = converter.VBToCSharp(result, out result);
 					// If the converted text does not parse, FormatCode returns it unchanged.
-					string csharp = FormatCode(csharp0);
+					string csharp = FormatCode(converter.VBToCSharp(result, out result));
 
 					this.textEditor.Text = csharp;
 
@@ -846,8 +844,7 @@ namespace SmallProgram
 
 			foreach (AssemblyName item in assemblyNames)
 			{
-				string itemFullName = item.FullName;
-				string location = GetAssemblyLocation(allAssemblies, itemFullName);
+				string location = GetAssemblyLocation(allAssemblies, item.FullName);
 				if (location != null)
 				{
 					compilerParameters.ReferencedAssemblies.Add(location);
