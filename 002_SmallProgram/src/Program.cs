@@ -124,9 +124,9 @@ namespace SmallProgram
 		{
 			if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
 			{
-				// A standard wheel notch reports a delta of 120, so each notch changes the size by
-				// one point. For example, 14 + 120/120 = 15, and 14 - 120/120 = 13.
-				double fontSize = this.textEditor.FontSize + e.Delta / 120.0;
+				// A standard wheel notch reports a delta of MouseWheelDeltaForOneLine (120), so each
+				// notch changes the size by one point. For example, 14 + 120/120 = 15, and 14 - 120/120 = 13.
+				double fontSize = this.textEditor.FontSize + (double)e.Delta / Mouse.MouseWheelDeltaForOneLine;
 				// Sizes below 1 are ignored, so repeated zooming out stops at the last size of 1
 				// or more.
 				if (fontSize >= 1)
