@@ -124,8 +124,8 @@ namespace SmallProgram
 		{
 			if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
 			{
-				// A standard wheel notch reports a delta of MouseWheelDeltaForOneLine (120), so each
-				// notch changes the size by one point. For example, 14 + 120/120 = 15, and 14 - 120/120 = 13.
+				// A standard wheel notch reports a delta of MouseWheelDeltaForOneLine (120), so each notch
+				// changes the size by one point. For example, 14 + 120/120 = 15, and 14 - 120/120 = 13.
 				double fontSize = this.textEditor.FontSize + (double)e.Delta / Mouse.MouseWheelDeltaForOneLine;
 				// Sizes below 1 are ignored, so repeated zooming out stops at the last size of 1
 				// or more.
